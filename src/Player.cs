@@ -1,5 +1,4 @@
 using System;
-using Scripts.Script;
 using TMPro;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
