@@ -425,8 +425,8 @@ public class PlayManager : MonoBehaviour
             }
             else
             {
-                // The ladder, skull and stone go on random cells without a bomb or wall. The skull
-                // must not share the ladder's cell. Anything placed under a weak wall stays hidden
+                // The ladder, skull and stone go on random cells without a bomb or wall. The skull and
+                // the stone must not share the ladder's cell. Anything placed under a weak wall stays hidden
                 // until that rock is broken.
                 while (!(isSetLadder && isSetSkull && isSetAmetisstone))
                 {
@@ -466,7 +466,7 @@ public class PlayManager : MonoBehaviour
                         {
                             if (!isSetAmetisstone)
                             {
-                                if (spawnAmetisstone.transform.position != tileLocation[randomNum])
+                                if (spawnLadder.transform.position != tileLocation[randomNum])
                                 {
                                     isSetAmetisstone = true;
                                     spawnAmetisstone.transform.position = tileLocation[randomNum];
@@ -621,7 +621,7 @@ public class PlayManager : MonoBehaviour
                                 }
                             }
                         }
-                        if (pos == spawnSkull.transform.position)
+                        if (pos == spawnSkull.transform.position && spawnSkull.activeSelf)
                         {
                             if (spawnSkull.activeSelf)
                             {
@@ -659,7 +659,7 @@ public class PlayManager : MonoBehaviour
                                 return false;
                             }
                         }
-                        else if (pos == spawnAmetisstone.transform.position)
+                        else if (pos == spawnAmetisstone.transform.position && spawnAmetisstone.activeSelf)
                         {
                             if (spawnAmetisstone.activeSelf)
                             {
@@ -2113,6 +2113,7 @@ public class PlayManager : MonoBehaviour
         if (camShakeCor != null) StopCoroutine(camShakeCor);
         camShakeTime = 0;
         camShakeDistance = 0;
+        beforeCamShakeDistance = 0;
         camShakeCor = null;
     }
     private void Turn_Change()

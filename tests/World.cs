@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Tilemaps;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -22,8 +25,30 @@ namespace Tests
         protected PlayManager EnterGame(bool tutorial)
         {
             if (!tutorial) Singleton<GameManager>.Instance.Tutorial = false;
-            Do("press start", "press skip", "wait 13");
+            Do("press start", "wait 5", "press skip", "wait 13");
             return host.Play;
+        }
+
+        protected GameObject PlayerObject => Field<GameObject>(host.Play, "spawnPlayer");
+        protected Player PlayerScript => PlayerObject.GetComponent<Player>();
+        protected Vector3 PlayerAt => PlayerObject.transform.position;
+
+        /// <summary>The drawn tile of a cell on the current floor.</summary>
+        protected static string Tile(int x, int y) { return UnityEngine.Object.FindObjectOfType<Tilemap>().GetTile(new Vector3Int(x, y))?.name; }
+
+        /// <summary>What lies under a cell (a count, BOMB or WALL).</summary>
+        protected string Under(int x, int y)
+        {
+            int i = Field<List<Vector3Int>>(host.Play, "tileLocation").IndexOf(new Vector3Int(x, y));
+            return Field<IList>(host.Play, "inTile")[i].ToString();
+        }
+
+        /// <summary>Walks by keys, across then along, over open floor.</summary>
+        protected void WalkTo(int x, int y)
+        {
+            for (int i = 0; i < 40 && PlayerAt != new Vector3(x, y); i++)
+                Do(PlayerAt.x < x ? "key d" : PlayerAt.x > x ? "key a" : PlayerAt.y < y ? "key w" : "key s", "wait 0.5");
+            Assert.Equal(new Vector3(x, y), PlayerAt);
         }
 
         protected static T Field<T>(object target, string name) { return Scenes.Get<T>(target, name); }
