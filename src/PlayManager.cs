@@ -1593,6 +1593,7 @@ public class PlayManager : MonoBehaviour
             if (ametisCount >= cost)
             {
                 Item_Energe("flashlight", flashEnergyBar.value + 30);
+                playerScript.FlashBattery = flashEnergyBar.value;
                 Player_Inventory(Singleton<PoolManager>.Instance.Rental_Item("ametis"), "drop", -cost);
                 for (int i = 0; i < abilityContent.transform.childCount; i++)
                 {
