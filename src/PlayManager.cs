@@ -722,9 +722,10 @@ public class PlayManager : MonoBehaviour
                         {
                             Bat batScript = getObj.GetComponent<Bat>();
                             // A bat steals only while it is not already carrying an item. The item
-                            // taken is the first filled slot.
+                            // taken is the first filled slot; with an empty bag it takes nothing.
                             if (batScript.ItemName == null)
                             {
+                                temporarySprite = null;
                                 Player_Inventory(null, "lose", 0);
                                 batScript.Steal(temporarySprite, temporaryString);
                             }
@@ -2051,9 +2052,9 @@ public class PlayManager : MonoBehaviour
         for (int i = 0; i < playerHp.Length; i++)
         {
             playerHp[i].sprite = poisonHeart;
-            if (nowHeartIndex == 0 && playerHp[i].fillAmount <= 0)
+            if (playerHp[i].fillAmount > 0)
             {
-                nowHeartIndex = i - 1;
+                nowHeartIndex = i;
             }
         }
         poison = true;
