@@ -2259,6 +2259,8 @@ public class PlayManager : MonoBehaviour
         powerLevel = 0;
         efficiencyLevel = 0;
         luckLevel = 0;
+        pickEnergyBar.maxValue = pickUpgradeValue[nowPickLevel];
+        playerScript.AttackPower = power[nowPickLevel];
         Item_Energe("flashlight", 0);
         Item_Energe("pick", 0);
         Item_Energe("ametis", 0);
