@@ -166,7 +166,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject original, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(original.name, false);
+            var go = new GameObject(original.name);
             go.tag = original.tag;
             go.activeSelf = original.activeSelf;
             go.transform.parent = parent;
@@ -264,14 +264,7 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
-
-        internal GameObject(string name, bool top)
+        public GameObject(string name, params Type[] components)
         {
             this.name = name;
             transform = new Transform();
@@ -281,6 +274,7 @@ namespace UnityEngine
                 scene = Engine.LoadingScene ?? Engine.ActiveScene ?? "";
                 Engine.Objects.Add(this);
             }
+            foreach (var t in components) AddComponent(t);
         }
 
         internal void Attach(Component c)

@@ -29,12 +29,6 @@ namespace Tests
 
         int Count(int x, int y) { return System.Convert.ToInt32(Field<System.Collections.IList>(pm, "inTile")[Cells.ToList().IndexOf(new Vector3Int(x, y))]); }
 
-        Enemy Spawn(string name, int x, int y)
-        {
-            pm.Monster_Spawn(new Vector3Int(x, y), name);
-            return Field<List<GameObject>>(pm, "spawnEnemy").Last().GetComponent<Enemy>();
-        }
-
         [Fact]
         public void FloorIsBuiltWithBombsNumbersAndHiddenThings()
         {

@@ -18,21 +18,6 @@ namespace Tests
         List<GameObject> Ground => Field<List<GameObject>>(pm, "spawnItem");
         Slider Bar(string button) { return Field<Button>(pm, button + "Button").transform.GetChild(0).GetComponent<Slider>(); }
 
-        /// <summary>Drops the items on (8,7) and picks them up by stepping there and back.</summary>
-        void Take(params string[] items)
-        {
-            foreach (var item in items) pm.Item_Spawn(new Vector3Int(8, 7), item);
-            WalkTo(8, 7);
-            Do("wait 0.5");
-            WalkTo(9, 7);
-        }
-
-        Enemy Spawn(string name, int x, int y)
-        {
-            pm.Monster_Spawn(new Vector3Int(x, y), name);
-            return Field<List<GameObject>>(pm, "spawnEnemy").Last().GetComponent<Enemy>();
-        }
-
         [Fact]
         public void WalkingOntoAnItemTakesTheFirstFreeSlotUnlessAllAreFull()
         {

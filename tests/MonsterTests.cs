@@ -17,24 +17,10 @@ namespace Tests
         Image[] Hearts => Field<Image[]>(pm, "playerHp");
         static float[] Bars(Enemy e) { return Field<Image[]>(e, "hp").Select(h => h.fillAmount).ToArray(); }
 
-        Enemy Spawn(string name, int x, int y)
-        {
-            pm.Monster_Spawn(new Vector3Int(x, y), name);
-            return Enemies.Last().GetComponent<Enemy>();
-        }
-
         /// <summary>Gives the enemies one turn, as a player's step or lunge does.</summary>
         void Turn(int count = 1)
         {
             for (int i = 0; i < count; i++) { pm.TurnChange = true; Do("wait 0.5"); }
-        }
-
-        void Take(params string[] items)
-        {
-            foreach (var item in items) pm.Item_Spawn(new Vector3Int(8, 7), item);
-            WalkTo(8, 7);
-            Do("wait 0.5");
-            WalkTo(9, 7);
         }
 
         [Fact]

@@ -51,6 +51,21 @@ namespace Tests
             Assert.Equal(new Vector3(x, y), PlayerAt);
         }
 
+        protected Enemy Spawn(string name, int x, int y)
+        {
+            host.Play.Monster_Spawn(new Vector3Int(x, y), name);
+            return Field<List<GameObject>>(host.Play, "spawnEnemy").Last().GetComponent<Enemy>();
+        }
+
+        /// <summary>Drops the items on (8,7) of a real floor and picks them up by stepping there and back to (9,7).</summary>
+        protected void Take(params string[] items)
+        {
+            foreach (var item in items) host.Play.Item_Spawn(new Vector3Int(8, 7), item);
+            WalkTo(8, 7);
+            Do("wait 0.5");
+            WalkTo(9, 7);
+        }
+
         protected static T Field<T>(object target, string name) { return Scenes.Get<T>(target, name); }
 
         public void Dispose()
