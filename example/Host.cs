@@ -209,7 +209,8 @@ namespace Example
             {
                 var ps = player.GetComponent<Player>();
                 var say = Get<TextMeshProUGUI>(ps, "sayTmp").text;
-                sb.AppendLine("light " + F(Get<UnityEngine.Rendering.Universal.Light2D>(ps, "myLight").pointLightOuterRadius) + "  hand " + (ps.Hand == null ? "-" : ps.Hand.name)
+                var cam = Camera.main.transform.position;
+                sb.AppendLine("camera (" + F(cam.x) + ", " + F(cam.y) + ")  light " + F(Get<UnityEngine.Rendering.Universal.Light2D>(ps, "myLight").pointLightOuterRadius) + "  hand " + (ps.Hand == null ? "-" : ps.Hand.name)
                     + (Get<bool>(ps, "isStop") ? "  stuck in web" : "") + (say != "" ? "  says: " + say : ""));
             }
             var tm = Get<TutorialManager>(pm, "tutorialManager");
