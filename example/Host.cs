@@ -159,7 +159,8 @@ namespace Example
             var hearts = Get<Image[]>(pm, "playerHp");
             var durability = Get<Slider>(pm, "durabilitySlider");
             string Bar(string button) { var b = Get<Button>(pm, button + "Button"); var s = b.transform.GetChild(0).GetComponent<Slider>(); return button + " " + F(s.value) + "/" + F(s.maxValue) + (b.enabled ? " on" : " off"); }
-            sb.AppendLine("floor " + Get<TextMeshProUGUI>(pm, "floorText").text + "  day " + Get<TextMeshProUGUI>(pm, "dayCountText").text
+            var phase = new[] { "morning", "afternoon", "night" }.FirstOrDefault(p => Get<Image>(pm, "progressImage").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("progress_" + p));
+            sb.AppendLine("floor " + Get<TextMeshProUGUI>(pm, "floorText").text + "  day " + Get<TextMeshProUGUI>(pm, "dayCountText").text + " (" + phase + ")"
                 + "  durability " + F(durability.value) + "/" + F(durability.maxValue) + "  pick level " + Get<int>(pm, "nowPickLevel"));
             sb.AppendLine("hearts " + string.Join(" ", hearts.Select(h => F(h.fillAmount))) + (hearts[0].sprite == Sprite("poisonheart") ? " (poison)" : ""));
             sb.AppendLine("bars: " + Bar("flash") + ", " + Bar("pick") + ", " + Bar("durability"));

@@ -2261,6 +2261,7 @@ public class PlayManager : MonoBehaviour
         luckLevel = 0;
         pickEnergyBar.maxValue = pickUpgradeValue[nowPickLevel];
         playerScript.AttackPower = power[nowPickLevel];
+        playerScript.FlashBattery = 0;
         Item_Energe("flashlight", 0);
         Item_Energe("pick", 0);
         Item_Energe("ametis", 0);

@@ -22,6 +22,7 @@ namespace Tests
             Assert.Equal(1000, Field<int>(pm, "depth"));
             Assert.Equal(10f, Field<Button>(pm, "pickButton").transform.GetChild(0).GetComponent<Slider>().maxValue);
             Assert.Equal(0.5f, PlayerScript.AttackPower);
+            Assert.Equal(0f, PlayerScript.FlashBattery);
             Assert.All(Field<Image[]>(pm, "invenItemImage"), i => Assert.False(i.gameObject.activeSelf));
             Assert.All(Field<Image[]>(pm, "playerHp"), h => Assert.Equal(1f, h.fillAmount));
             Assert.Equal(100f, Field<Slider>(pm, "durabilitySlider").value);
