@@ -140,7 +140,8 @@ namespace Example
                 sb.AppendLine("loading  " + Get<GameObject[]>(gm, "loadingTip").FirstOrDefault(t => t.activeSelf)?.name);
             var start = UnityEngine.Object.FindObjectOfType<StartManager>();
             if (start != null)
-                sb.AppendLine("webtoon " + Shown(Get<GameObject>(start, "webtoon")) + "  skip " + Shown(Get<GameObject>(start, "skipButton")));
+                sb.AppendLine("webtoon " + Shown(Get<GameObject>(start, "webtoon")) + "  skip " + Shown(Get<GameObject>(start, "skipButton"))
+                    + "  effects playing: " + string.Join(" ", Get<ParticleSystem[]>(UnityEngine.Object.FindObjectOfType<UIEffect>(), "breakEffect").Where(p => p.isPlaying).Select(p => p.name)));
             var end = UnityEngine.Object.FindObjectOfType<EndManager>();
             if (end != null)
                 sb.AppendLine("blind panel alpha " + F(Get<GameObject>(end, "blindPanel").GetComponent<Image>().color.a) + "  title " + Shown(Get<GameObject>(end, "skipButton")));
