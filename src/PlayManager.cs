@@ -425,9 +425,9 @@ public class PlayManager : MonoBehaviour
             }
             else
             {
-                // The ladder, skull and stone go on random cells without a bomb or wall. The skull and
-                // the stone must not share the ladder's cell. Anything placed under a weak wall stays hidden
-                // until that rock is broken.
+                // The ladder, skull and stone go on random cells without a bomb or wall. The skull
+                // and the stone must not share the ladder's cell. Anything placed under a weak wall
+                // stays hidden until that rock is broken.
                 while (!(isSetLadder && isSetSkull && isSetAmetisstone))
                 {
                     int randomNum = Random.Range(0, tileLocation.Count);
