@@ -179,11 +179,8 @@ namespace Tests
             Assert.Equal(3, offers.Count);
             Do("press stoneclose");
             Assert.DoesNotContain("ametis stone panel", host.View());
-            foreach (var offer in new[] { "itemluck+ 3", "heal1+ 5", "flashbattery30+ 2", "healall+ 10" })
-            {
-                var button = Field<GameObject>(pm, "abilityContent").transform.GetChild(System.Array.IndexOf(new[] { "itemluck+ 3", "heal1+ 5", "flashbattery30+ 2", "healall+ 10" }, offer)).gameObject;
-                button.SetActive(true);
-            }
+            var content = Field<GameObject>(pm, "abilityContent").transform;
+            for (int i = 0; i < content.childCount; i++) content.GetChild(i).gameObject.SetActive(true);
             Field<GameObject>(pm, "AmetisstonePanel").SetActive(true);
             Do("press flashbattery30+ 2");
             Assert.True(stone.activeSelf);
