@@ -69,7 +69,7 @@ namespace Example
                 case "press":
                     var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == rest && b.enabled);
                     if (button == null) return "no active, enabled button '" + rest + "'";
-                    button.onClick.Invoke();
+                    Call(button.onClick.Invoke);
                     break;
                 case "drag":
                     var slots = Play == null ? null : Get<GameObject[]>(Play, "inventory");
@@ -77,14 +77,14 @@ namespace Example
                     var source = slots[(int)from - 1];
                     if (words.Length == 3 && Num(2, out var to) && to >= 1 && to <= slots.Length && to % 1 == 0)
                     {
-                        source.GetComponent<MouseClick>().OnPointerDown(Pointer(source));
-                        source.GetComponent<MouseClick>().OnPointerUp(Pointer(slots[(int)to - 1]));
+                        Call(() => source.GetComponent<MouseClick>().OnPointerDown(Pointer(source)));
+                        Call(() => source.GetComponent<MouseClick>().OnPointerUp(Pointer(slots[(int)to - 1])));
                     }
                     else if (words.Length == 4 && Num(2, out var cx) && Num(3, out var cy))
                     {
-                        source.GetComponent<MouseClick>().OnPointerDown(Pointer(source));
+                        Call(() => source.GetComponent<MouseClick>().OnPointerDown(Pointer(source)));
                         Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(cx, cy));
-                        source.GetComponent<MouseClick>().OnPointerUp(Pointer(null));
+                        Call(() => source.GetComponent<MouseClick>().OnPointerUp(Pointer(null)));
                     }
                     else return Usage;
                     break;
@@ -97,14 +97,14 @@ namespace Example
                     if (sample == null || words.Length != 3 || !int.TryParse(words[1], out var a) || !int.TryParse(words[2], out var b2)) return Usage;
                     Get<TMP_Dropdown>(sample, "dropdownWithoutPlaceholder").value = a;
                     Get<TMP_Dropdown>(sample, "dropdownWithPlaceholder").value = b2;
-                    sample.OnButtonClick();
+                    Call(sample.OnButtonClick);
                     break;
                 case "type":
                     if (UnityEngine.Object.FindObjectOfType<DropdownSample>() == null || words.Length != 3 || (words[1] != "digits" && words[1] != "phone")) return Usage;
                     if (!inputs.ContainsKey(words[1])) inputs[words[1]] = (words[1] == "digits" ? new TMP_DigitValidator() : (TMP_InputValidator)new TMP_PhoneNumberValidator(), "");
                     var input = inputs[words[1]];
                     int pos = input.text.Length;
-                    foreach (char ch in words[2]) input.validator.Validate(ref input.text, ref pos, ch);
+                    Call(() => { foreach (char ch in words[2]) input.validator.Validate(ref input.text, ref pos, ch); });
                     inputs[words[1]] = input;
                     break;
                 case "seed":
@@ -119,6 +119,12 @@ namespace Example
             }
             Frames(2);
             return null;
+        }
+
+        /// <summary>A call into game code as Unity's event system makes it: an exception is logged and play goes on.</summary>
+        static void Call(Action call)
+        {
+            try { call(); } catch (Exception e) { Engine.Log(e); }
         }
 
         static PointerEventData Pointer(GameObject slot)

@@ -411,8 +411,9 @@ public class PlayManager : MonoBehaviour
             bool isSetSkull = false;
             bool isSetAmetisstone = false;
             // On a floor without a skull, the skull counts as already placed, so the loop below
-            // only places the ladder and the stone.
+            // only places the ladder and the stone, and one left from an earlier floor is hidden.
             if (!isSkull) isSetSkull = true;
+            if (!isSkull) spawnSkull.SetActive(false);
             if (isTutorial)
             {
                 // The tutorial map must contain cell (-18,-1) for the ladder. The ladder, skull
@@ -1806,7 +1807,7 @@ public class PlayManager : MonoBehaviour
                         {
                             invenItemImage[i].gameObject.SetActive(true);
                             invenItemImage[i].sprite = itemSprite;
-                            spawnItem.Remove(obj);
+                            Return_Object("item", obj);
                             obj.SetActive(false);
                             break;
                         }
@@ -2278,6 +2279,7 @@ public class PlayManager : MonoBehaviour
         Player_Hp(5);
         durabilitySlider.value = durabilitySlider.maxValue;
         nowDay = 0;
+        realTime = 0;
         dayCountText.text = nowDay.ToString();
         progressSlider.value = 0;
         depth = maxDepth;

@@ -212,10 +212,9 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         public static EventSystem current;
-        /// <summary>Set by the host while the pointer is over a UI object.</summary>
-        public bool pointerOverUI;
         void OnEnable() { current = this; }
-        public bool IsPointerOverGameObject() { return pointerOverUI; }
+        /// <summary>The host's clicks are world clicks, never over a UI object.</summary>
+        public bool IsPointerOverGameObject() { return false; }
     }
 }
 

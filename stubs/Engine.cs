@@ -99,7 +99,7 @@ namespace UnityEngine
                 if (go.scene == scene.Key && go.transform.parent == null) Activate(go);
         }
 
-        internal static void Log(Exception e)
+        public static void Log(Exception e)
         {
             if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
             Errors.Add(e);

@@ -156,10 +156,15 @@ namespace Tests
         [Fact]
         public void CrossingTwoHundredMetresBringsASkullAndZeroEndsTheRun()
         {
+            // An uncovered skull that was not stepped on stays behind on a floor without one.
+            var skull = Field<GameObject>(pm, "spawnSkull");
+            skull.transform.position = new Vector3(10, 8);
+            skull.SetActive(true);
             StepOnLadderAt(200 + 55);
             Do("wait 3");
             Assert.Equal(Field<int>(pm, "depth") < 200, Field<bool>(pm, "isSkull"));
             Do("wait 6");
+            Assert.False(skull.activeSelf);
             StepOnLadderAt(9);
             Do("wait 3");
             Assert.Equal(0, Field<int>(pm, "depth"));

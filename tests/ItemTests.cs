@@ -21,9 +21,12 @@ namespace Tests
         [Fact]
         public void WalkingOntoAnItemTakesTheFirstFreeSlotUnlessAllAreFull()
         {
+            var pool = Field<Queue<GameObject>>(Singleton<PoolManager>.Instance, "spawnBattery");
+            int free = pool.Count;
             Take("battery");
             Assert.Equal("battery", Slot(1));
             Assert.Empty(Ground);
+            Assert.Equal(free, pool.Count);
             Take(Enumerable.Repeat("pill", 15).ToArray());
             Assert.Equal("pill", Slot(16));
             pm.Item_Spawn(new Vector3Int(8, 8), "knife");
@@ -47,6 +50,11 @@ namespace Tests
             Do("drag 2 8 8");
             Assert.Null(Slot(2));
             Assert.Equal(new Vector3(8, 8), Ground.Single().transform.position);
+            // Dropping an empty slot throws in the game code; the host logs it and play goes on.
+            Do("drag 3 10 7", "key d");
+            Assert.IsType<System.NullReferenceException>(Engine.Errors.Single());
+            Assert.Equal(new Vector3(10, 7), PlayerAt);
+            Engine.Errors.Clear();
         }
 
         [Fact]

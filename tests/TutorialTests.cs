@@ -27,6 +27,9 @@ namespace Tests
             Assert.All(Field<Image[]>(pm, "playerHp"), h => Assert.Equal(1f, h.fillAmount));
             Assert.Equal(100f, Field<Slider>(pm, "durabilitySlider").value);
             Assert.Equal(0.3f, PlayerScript.ItemLuck);
+            // The first morning is a whole phase: the tutorial's clock is not carried over.
+            Do("wait 15");
+            Assert.True(Field<Image>(pm, "progressImage").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("progress_morning"));
             Field<Image[]>(pm, "playerHp")[0].fillAmount = 0;
             Do("wait 0.1", "press restart", "wait 12");
             Assert.Equal(1, Tilemap().cellBounds.xMin);
