@@ -362,7 +362,7 @@ public class PlayManager : MonoBehaviour
                 while (nowBombCount > 0) // 폭탄 개수만큼 반복
                 {
                     int randomNum = Random.Range(0, tileLocation.Count);
-                    if (outTile[randomNum] == GROUND.WEAK_WALL)
+                    if (outTile[randomNum] == GROUND.WEAK_WALL && inTile[randomNum] != GROUND.BOMB)
                     {
                         inTile[randomNum] = GROUND.BOMB;
                         nowBombCount--;
@@ -427,8 +427,8 @@ public class PlayManager : MonoBehaviour
             else
             {
                 // The ladder, skull and stone go on random cells without a bomb or wall. The skull
-                // and the stone must not share the ladder's cell. Anything placed under a weak wall
-                // stays hidden until that rock is broken.
+                // must not share the ladder's cell, nor the stone the ladder's or the skull's.
+                // Anything placed under a weak wall stays hidden until that rock is broken.
                 while (!(isSetLadder && isSetSkull && isSetAmetisstone))
                 {
                     int randomNum = Random.Range(0, tileLocation.Count);
@@ -467,7 +467,7 @@ public class PlayManager : MonoBehaviour
                         {
                             if (!isSetAmetisstone)
                             {
-                                if (spawnLadder.transform.position != tileLocation[randomNum])
+                                if (spawnLadder.transform.position != tileLocation[randomNum] && (!isSkull || spawnSkull.transform.position != tileLocation[randomNum]))
                                 {
                                     isSetAmetisstone = true;
                                     spawnAmetisstone.transform.position = tileLocation[randomNum];
@@ -2261,6 +2261,7 @@ public class PlayManager : MonoBehaviour
         efficiencyLevel = 0;
         luckLevel = 0;
         pickEnergyBar.maxValue = pickUpgradeValue[nowPickLevel];
+        pickImage.sprite = pickLevelSprite[nowPickLevel];
         playerScript.AttackPower = power[nowPickLevel];
         playerScript.FlashBattery = 0;
         Item_Energe("flashlight", 0);

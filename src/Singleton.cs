@@ -16,10 +16,9 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>{
 
             if (instance == null)
             {
-                // Created with T already in the type list, then AddComponent adds another T, so
-                // this object ends up with two copies of the component.
+                // Created with T already in the type list, so the one T is taken from the object.
                 GameObject obj = new GameObject(typeof(T).ToString(), typeof(T));
-                instance = obj.AddComponent<T>();
+                instance = obj.GetComponent<T>();
             }
             return instance;
         }
@@ -27,12 +26,12 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T>{
     void Awake() {
         if (instance != null) {
             Destroy(gameObject);
+            return;
         }
         else {
+            instance = (T)this;
             DontDestroyOnLoad(gameObject);
         }
-        // Runs even after Destroy is called above, because Destroy only takes effect at the end of
-        // the frame.
         SingletonAwake();
     }
 

@@ -47,6 +47,10 @@ namespace Tests
             }
             Assert.Equal(new Vector3(9, 7), PlayerAt);
             Assert.True(Field<GameObject>(pm, "mapChangePanel").GetComponent<Image>().color.a <= 0);
+            // On seed 325 a random pick for the stone falls on the skull's cell; the stone goes elsewhere.
+            host = Host.Start(325);
+            pm = EnterGame(false);
+            Assert.Equal(3, new[] { "spawnLadder", "spawnSkull", "spawnAmetisstone" }.Select(n => Field<GameObject>(pm, n).transform.position).Distinct().Count());
         }
 
         [Fact]

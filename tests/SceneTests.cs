@@ -100,6 +100,9 @@ namespace Tests
             Do("wait 2");
             Do("press title", "wait 0.1");
             Assert.Equal("Start", SceneManager.GetActiveScene().name);
+            // The Start scene's own managers give way to the ones kept from the first load.
+            Assert.Single(Object.FindObjectsOfType<PoolManager>());
+            Assert.Single(Object.FindObjectsOfType<GameManager>());
         }
     }
 }

@@ -21,6 +21,7 @@ namespace Tests
             Assert.Equal(new[] { 0, 0, 0, 0, 0 }, new[] { "nowPickLevel", "powerLevel", "efficiencyLevel", "luckLevel", "nowDay" }.Select(f => Field<int>(pm, f)));
             Assert.Equal(1000, Field<int>(pm, "depth"));
             Assert.Equal(10f, Field<Button>(pm, "pickButton").transform.GetChild(0).GetComponent<Slider>().maxValue);
+            Assert.Equal("pick0", Field<Button>(pm, "pickButton").transform.GetChild(1).GetComponent<Image>().sprite.name);
             Assert.Equal(0.5f, PlayerScript.AttackPower);
             Assert.Equal(0f, PlayerScript.FlashBattery);
             Assert.All(Field<Image[]>(pm, "invenItemImage"), i => Assert.False(i.gameObject.activeSelf));
