@@ -259,9 +259,9 @@ public class PlayManager : MonoBehaviour
     {
         if (gameStart)
         {
-            Vector3 mouseWorldPos = new Vector3(spawnPlayer.transform.position.x, spawnPlayer.transform.position.y, cam.transform.position.z);
+            Vector3 targetPos = new Vector3(spawnPlayer.transform.position.x, spawnPlayer.transform.position.y, cam.transform.position.z);
             // A fixed 1% lerp each frame, so the follow speed depends on the frame rate.
-            cam.transform.position = Vector3.Lerp(cam.transform.position, mouseWorldPos, 0.01f);
+            cam.transform.position = Vector3.Lerp(cam.transform.position, targetPos, 0.01f);
         }
     }
     private void Game_Ready()
@@ -376,7 +376,7 @@ public class PlayManager : MonoBehaviour
             {
                 if (inTile[i] == GROUND.ZERO)
                 {
-                    int bombCount = 0;
+                    int aroundBombCount = 0;
                     for (int h = -1; h <= 1; h++)
                     {
                         for (int v = -1; v <= 1; v++)
@@ -391,7 +391,7 @@ public class PlayManager : MonoBehaviour
                                     int hidx = tileLocation.FindIndex(delegate (Vector3Int a) { return a == vecInt; });
                                     if (inTile[hidx] == GROUND.BOMB)
                                     {
-                                        bombCount++;
+                                        aroundBombCount++;
                                     }
                                 }
                             }
@@ -401,10 +401,10 @@ public class PlayManager : MonoBehaviour
                     // until Break_Tile copies inTile into outTile.
                     if (outTile[i] == GROUND.ZERO)
                     {
-                        outTile[i] = (GROUND)bombCount;
+                        outTile[i] = (GROUND)aroundBombCount;
                         spawnTilemap.SetTile(tileLocation[i], ground[(int)outTile[i]]);
                     }
-                    inTile[i] = (GROUND)bombCount;
+                    inTile[i] = (GROUND)aroundBombCount;
                 }
             }
             bool isSetLadder = false;
@@ -1002,20 +1002,20 @@ public class PlayManager : MonoBehaviour
                 int i = Random.Range(0, tileLocation.Count);
                 if (outTile[i] != GROUND.WALL && outTile[i] != GROUND.WEAK_WALL && outTile[i] != GROUND.HALF_WALL && outTile[i] != GROUND.HALF_WEAK_WALL)
                 {
-                    bool positionBoolean = true;
+                    bool isEmpty = true;
                     for (int j = 0; j < spawnEnemy.Count; j++)
                     {
                         if (spawnEnemy[j].transform.position == tileLocation[i])
                         {
-                            positionBoolean = false;
+                            isEmpty = false;
                             break;
                         }
                     }
                     if (spawnPlayer.transform.position == tileLocation[i])
                     {
-                        positionBoolean = false;
+                        isEmpty = false;
                     }
-                    if (positionBoolean)
+                    if (isEmpty)
                     {
                         if (spawnObject.Count == 0)
                         {

@@ -154,14 +154,14 @@ public class Player : Mover
 
     public override void Move(string key)
     {
-        bool whether = false;
+        bool isMove = false;
         if (key == "W")
         {
             keyDownCount++;
             if (!isStop)
             {
-                whether = playmanager.Go_Tile(new Vector3Int(x, y + 1, (int)transform.position.z), "player", gameObject);
-                if (whether)
+                isMove = playmanager.Go_Tile(new Vector3Int(x, y + 1, (int)transform.position.z), "player", gameObject);
+                if (isMove)
                 {
                     y++;
                 }
@@ -177,13 +177,13 @@ public class Player : Mover
                 if (!render.flipX)
                 {
                     stopClearMoveCount++;
-                    whether = playmanager.Go_Tile(new Vector3Int(x, y, (int)transform.position.z), "player", gameObject);
+                    isMove = playmanager.Go_Tile(new Vector3Int(x, y, (int)transform.position.z), "player", gameObject);
                 }
             }
             else
             {
-                whether = playmanager.Go_Tile(new Vector3Int(x - 1, y, (int)transform.position.z), "player", gameObject);
-                if (whether)
+                isMove = playmanager.Go_Tile(new Vector3Int(x - 1, y, (int)transform.position.z), "player", gameObject);
+                if (isMove)
                 {
                     if (!isStop)
                     {
@@ -199,8 +199,8 @@ public class Player : Mover
             keyDownCount++;
             if (!isStop)
             {
-                whether = playmanager.Go_Tile(new Vector3Int(x, y - 1, (int)transform.position.z), "player", gameObject);
-                if (whether)
+                isMove = playmanager.Go_Tile(new Vector3Int(x, y - 1, (int)transform.position.z), "player", gameObject);
+                if (isMove)
                 {
                     if (!isStop)
                     {
@@ -216,13 +216,13 @@ public class Player : Mover
                 if (render.flipX)
                 {
                     stopClearMoveCount++;
-                    whether = playmanager.Go_Tile(new Vector3Int(x, y, (int)transform.position.z), "player", gameObject);
+                    isMove = playmanager.Go_Tile(new Vector3Int(x, y, (int)transform.position.z), "player", gameObject);
                 }
             }
             else
             {
-                whether = playmanager.Go_Tile(new Vector3Int(x + 1, y, (int)transform.position.z), "player", gameObject);
-                if (whether)
+                isMove = playmanager.Go_Tile(new Vector3Int(x + 1, y, (int)transform.position.z), "player", gameObject);
+                if (isMove)
                 {
                     if (!isStop)
                     {
@@ -237,7 +237,7 @@ public class Player : Mover
 
         // Position, move count and battery change only on a successful step outside a web. A
         // blocked step during an attack turn with no weapon becomes a lunge toward the blocker.
-        if (whether)
+        if (isMove)
         {
             if (!isStop)
             {
@@ -320,10 +320,10 @@ public class Player : Mover
             {
                 if (Input.GetMouseButtonDown(0))
                 {
-                    Vector3 dir = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                    Vector3 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                     // Left click breaks the tile under the cursor using the upgraded break and
                     // craft ranges, then flags that a break was counted.
-                    playmanager.Break_Tile(dir, breakRange, craftRange, true);
+                    playmanager.Break_Tile(mousePos, breakRange, craftRange, true);
 
                     playmanager.SetBreakCount = true;
                 }
@@ -333,8 +333,8 @@ public class Player : Mover
             {
                 if (Input.GetMouseButtonDown(1))
                 {
-                    Vector3 dir = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                    playmanager.Check_Tile(dir);
+                    Vector3 mousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                    playmanager.Check_Tile(mousePos);
                 }
             }
         }

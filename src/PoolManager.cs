@@ -449,17 +449,17 @@ public class PoolManager : Singleton<PoolManager>
     {
         if (type == "enemy") {
             int wantNum = 0;
-            float revisionNum = 0f;
+            float totalPercent = 0f;
             float[] percentAmount = new float[enemy.Length];
             for (int k = 0; k < enemy.Length; k++) {
                 float percentMonster = enemy[k].GetComponent<Enemy>().Percent;
                 percentAmount[k] = percentMonster;
-                revisionNum += percentMonster;
+                totalPercent += percentMonster;
             }
             
             // Example: weights 50, 30, 20 make the total 100; a roll of 65 passes the first (65 >
             // 50 leaves 15) and stops on the second (15 <= 30), picking index 1.
-            float randomNum = Random.value * revisionNum;
+            float randomNum = Random.value * totalPercent;
             for (int k = 0; k < percentAmount.Length; k++) {
                 if (randomNum <= percentAmount[k]){
                     // If every weight is zero, the roll is 0 and the first entry wins because the
@@ -475,15 +475,15 @@ public class PoolManager : Singleton<PoolManager>
         }
        else if (type == "item") {
             int wantNum = 0;
-            float revisionNum = 0f;
+            float totalPercent = 0f;
             float[] percentAmount = new float[item.Length];
             for (int k = 0; k < item.Length; k++) {
-                float percentMonster = item[k].GetComponent<Item>().Percent;
-                percentAmount[k] = percentMonster;
-                revisionNum += percentMonster;
+                float percentItem = item[k].GetComponent<Item>().Percent;
+                percentAmount[k] = percentItem;
+                totalPercent += percentItem;
             }
 
-            float randomNum = Random.value * revisionNum;
+            float randomNum = Random.value * totalPercent;
             for (int k = 0; k < percentAmount.Length; k++) {
                 if (randomNum <= percentAmount[k]){
                     wantNum = k;

@@ -35,7 +35,7 @@ public class Spider : Enemy
                 nearPlayer = false;
             }
 
-            bool pos;
+            bool isMove;
             if (nearPlayer) {
                 // Exact float equality on x: the spider closes the horizontal gap first, then
                 // moves vertically once it is in the same column.
@@ -55,7 +55,7 @@ public class Spider : Enemy
                     newX -= 1;
                     render.flipX = true;
                 }
-                pos = playmanager.Go_Tile(new Vector3Int(x + newX, y + newY, (int)this.transform.position.z), "enemy", this.gameObject);
+                isMove = playmanager.Go_Tile(new Vector3Int(x + newX, y + newY, (int)this.transform.position.z), "enemy", this.gameObject);
             }
             else {
                 // Random.Range with ints excludes the upper bound, so this gives -1, 0 or 1; moves
@@ -72,11 +72,11 @@ public class Spider : Enemy
                     render.flipX = false;
                     newY = 0;
                 }
-                pos = playmanager.Go_Tile(new Vector3Int(x + newX, y + newY, (int)this.transform.position.z), "enemy", this.gameObject);
+                isMove = playmanager.Go_Tile(new Vector3Int(x + newX, y + newY, (int)this.transform.position.z), "enemy", this.gameObject);
             }
             // x and y are the grid coordinates and are only changed when Go_Tile accepts the move;
             // the transform follows them.
-            if (pos) {
+            if (isMove) {
                 x += newX;
                 y += newY;
                 rigid.transform.position = new Vector2(x, y);

@@ -39,7 +39,7 @@ public class Zombie : Enemy
         {
             int moveX = 0;
             int moveY = 0;
-            bool isToggle = false;
+            bool isMove = false;
 
             nowRestTime--;
 
@@ -75,7 +75,7 @@ public class Zombie : Enemy
                     render.flipX = true;
                 }
 
-                isToggle = playmanager.Go_Tile(new Vector3Int(x + moveX, y + moveY, (int)transform.position.z), "enemy", this.gameObject);
+                isMove = playmanager.Go_Tile(new Vector3Int(x + moveX, y + moveY, (int)transform.position.z), "enemy", this.gameObject);
             }
             else
             {
@@ -95,11 +95,11 @@ public class Zombie : Enemy
                     moveY = 0;
                 }
 
-                isToggle = playmanager.Go_Tile(new Vector3Int(x + moveX, y + moveY, (int)transform.position.z), "enemy", this.gameObject);  
+                isMove = playmanager.Go_Tile(new Vector3Int(x + moveX, y + moveY, (int)transform.position.z), "enemy", this.gameObject);  
             }           
             
             // x and y change only when Go_Tile accepts the move.
-            if(isToggle)
+            if(isMove)
             {
                 x += moveX;
                 y += moveY;
