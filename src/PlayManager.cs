@@ -268,7 +268,7 @@ public class PlayManager : MonoBehaviour
     {
         Singleton<PoolManager>.Instance.Delete_Object();
         Singleton<PoolManager>.Instance.Generate_Object();
-        Singleton<PoolManager>.Instance.Playmanager = gameObject.GetComponent<PlayManager>();
+        Singleton<PoolManager>.Instance.Playmanager = this;
         gameReadyCor = Game_Start();
         StartCoroutine(gameReadyCor);
     }
@@ -540,7 +540,7 @@ public class PlayManager : MonoBehaviour
         }
         if (isTutorial)
         {
-            tutorialManager.Tutorial_Setting(playerScript, gameObject.GetComponent<PlayManager>());
+            tutorialManager.Tutorial_Setting(playerScript, this);
         }
         turnChange = false;
     }
@@ -1318,8 +1318,7 @@ public class PlayManager : MonoBehaviour
             // throws it in the last input direction.
             if (playerScript.IsAttack)
             {
-                ThrowItem knife = null;
-                knife = Singleton<PoolManager>.Instance.Get_Object("knife").GetComponent<ThrowItem>();
+                ThrowItem knife = Singleton<PoolManager>.Instance.Get_Object("knife").GetComponent<ThrowItem>();
                 if (knife != null)
                 {
                     int flyDistance = 0;
@@ -1346,7 +1345,7 @@ public class PlayManager : MonoBehaviour
                             playerPos.x += 1;
                         }
                         // The flight stops when the knife leaves the map.
-                        int midx = tileLocation.FindIndex(delegate (Vector3Int a) { return (Vector3)a == playerPos; });
+                        int midx = tileLocation.FindIndex(delegate (Vector3Int a) { return a == playerPos; });
                         if (midx == -1)
                         {
                             break;
@@ -1959,15 +1958,13 @@ public class PlayManager : MonoBehaviour
             {
                 // A squared distance under 2.5 allows the player's own cell and the eight cells
                 // around it (up to 2), but not cells two steps away (4).
-                if ((spawnPlayer.transform.position - (Vector3)tileLocation[idx]).sqrMagnitude < 2.5f)
+                if ((spawnPlayer.transform.position - tileLocation[idx]).sqrMagnitude < 2.5f)
                 {
                     if (isTutorial)
                     {
                         tutorialManager.Tutorial_Signal("itemdrop");
                     }
-                    string name = "";
-                    Sprite itemSprite = invenItemImage[selectIndex].sprite;
-                    name = Item_Name(itemSprite);
+                    string name = Item_Name(invenItemImage[selectIndex].sprite);
                     Player_Inventory(Singleton<PoolManager>.Instance.Rental_Item(name), "drop", -1);
                     clickImage.sprite = null;
                     clickImage.enabled = false;
@@ -2284,7 +2281,7 @@ public class PlayManager : MonoBehaviour
         dayCountText.text = nowDay.ToString();
         progressSlider.value = 0;
         depth = maxDepth;
-        progressImage.GetComponent<Animator>().Rebind();
+        progressAnim.Rebind();
     }
     public void Restart() // 다시 도전하기 버튼
     {

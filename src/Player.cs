@@ -100,13 +100,10 @@ public class Player : Mover
         {
             if (useWeapon)
             {
-                // The weapon name is copied before the key checks, so every direction passes the
-                // same name to Use_Item.
-                string nowkey = nowWeaponName;
                 if (Input.GetKeyDown(KeyCode.W))
                 {
                     inputKey = "W";
-                    playmanager.Use_Item(nowkey);
+                    playmanager.Use_Item(nowWeaponName);
                 }else if(Input.GetKeyDown(KeyCode.A))
                 {
                     inputKey = "A";
@@ -114,12 +111,12 @@ public class Player : Mover
                     leftHandRender.enabled = true;
                     rightHandRender.enabled = false;
                 
-                    playmanager.Use_Item(nowkey);
+                    playmanager.Use_Item(nowWeaponName);
                 }else if(Input.GetKeyDown(KeyCode.S))
                 {
                     inputKey = "S";
                     
-                    playmanager.Use_Item(nowkey);
+                    playmanager.Use_Item(nowWeaponName);
                 }else if(Input.GetKeyDown(KeyCode.D))
                 {
                     inputKey = "D";
@@ -127,7 +124,7 @@ public class Player : Mover
                     leftHandRender.enabled = false;
                     rightHandRender.enabled = true;
 
-                    playmanager.Use_Item(nowkey);
+                    playmanager.Use_Item(nowWeaponName);
                 }
             }
         }
